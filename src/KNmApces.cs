@@ -598,16 +598,15 @@ namespace KNmApcesBD
         #region Nuevo codigo por caida de servicio
         /// <summary>
         /// Rebuilds the channel from the stored values, then replays the last login. A login result
-        /// of 1 is treated as a refusal and thrown with the server's text. The replay goes through
-        /// ProgramLogin, so a communication error during it returns 0 and does not throw here. The
-        /// caller then retries on the new channel.
+        /// other than 1 is a refusal and is thrown with the login's error text. On success the
+        /// caller retries on the new channel.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
             // If ProgramLogin has never been called, g_data_in is null, and the cast inside
             // ProgramLogin passes that null on to the service.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }

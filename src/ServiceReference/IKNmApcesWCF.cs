@@ -18,6 +18,7 @@ namespace KNmApcesBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmApcesWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmApcesWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmApcesWCF/AS_GetParams", ReplyAction="http://kactus/IKNmApcesWCF/AS_GetParamsResponse")]
