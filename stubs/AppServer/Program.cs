@@ -72,7 +72,7 @@ namespace AppServer
             Console.WriteLine("AS_GetProviderNames");
             lock (gRegistros)
             {
-                return gRegistros.Keys.Union(gParams.Keys).Cast<object>().ToArray();
+                return gRegistros.Keys.Cast<object>().ToArray();
             }
         }
 
