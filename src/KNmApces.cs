@@ -616,10 +616,11 @@ namespace KNmApcesBD
 
         /// <summary>
         /// The values are kept so that InicializaServer can build an equivalent channel later. Each
-        /// call replaces com without closing the previous channel.
+        /// call replaces com, releasing the previous channel as Dispose does.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
+            Dispose();
             g_valueA = valueA;
             g_valueB = valueB;
             com = new ServiceWrapper<IKNmApcesWCF>(valueA, valueB).Channel;
@@ -633,7 +634,7 @@ namespace KNmApcesBD
 
         /// <summary>
         /// A channel in the Faulted state has to be aborted, because Close on it throws. Any other
-        /// state is closed normally.
+        /// state is closed normally, and aborted when Close fails on a dropped session.
         /// </summary>
         public void Dispose()
         {
@@ -645,7 +646,14 @@ namespace KNmApcesBD
                 }
                 else
                 {
-                    ((ICommunicationObject)com).Close();
+                    try
+                    {
+                        ((ICommunicationObject)com).Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
                 }
             }
         }
