@@ -412,8 +412,7 @@ namespace KNmApcesBD
         {
             try
             {
-                DateTime pResultado = com.BuscarFechaServidor();
-                return pResultado;
+                return com.BuscarFechaServidor();
 
             }
             catch (FaultException e)
@@ -494,9 +493,7 @@ namespace KNmApcesBD
             try
             {
                 object[] pArrDataIn = (object[])pDataIN;
-                int pntResultado = com.GenerarRMT(pArrDataIn);
-
-                return pntResultado;
+                return com.GenerarRMT(pArrDataIn);
             }
             catch (FaultException e)
             {
