@@ -378,10 +378,10 @@ namespace KNmApcesBD
 
             try
             {
-                object[] pDataOut;
-                int pntResultado = com.Generic(pArrDataIn, out pDataOut);
+                object[] vDataOUT;
+                int pntResultado = com.Generic(pArrDataIn, out vDataOUT);
 
-                pDataOUT = pDataOut;
+                pDataOUT = vDataOUT;
                 return pntResultado;
             }
             catch (FaultException e)
